@@ -1,0 +1,28 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace ElbeVex.Resources.GraphicElements
+{
+    public partial class Proxy_old : UserControl
+    {
+        public static readonly DependencyProperty ValueProperty =
+        DependencyProperty.Register("FillWith", typeof(Brush), typeof(Proxy), null);
+
+        public Proxy_old()
+        {
+            InitializeComponent();
+            // Bindings in the markup resolve against this control's own properties.
+            DataContext = this;
+            // With no property metadata registered, each instance starts black only because of
+            // this call.
+            SetValue(ValueProperty, Brushes.Black);
+        }
+
+        public Brush FillWith
+        {
+            get { return (Brush)GetValue(ValueProperty); }
+            set { SetValue(ValueProperty, value); }
+        }
+    }
+}
