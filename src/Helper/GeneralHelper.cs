@@ -1,14 +1,11 @@
-using AbCommons;
 using CefSharp;
 using CefSharp.OffScreen;
 using ElbeVex.Model;
 using ElbeVex.Model.CommApi;
 using ElbeVex.Model.Handler;
 using PWResources.BaseObjects;
-using PWResources.Exceptions;
 using PWResources.Favorites;
 using PWResources.SecureHandling;
-using PWResources.Utils;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

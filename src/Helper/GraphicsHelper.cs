@@ -1,6 +1,5 @@
 using CefSharp;
 using PWResources.Downloads;
-using PWResources.Exceptions;
 using System.Drawing;
 using System.IO;
 using System.Windows;

@@ -13,10 +13,10 @@ using XDMessaging;
 using XDMessaging.Entities;
 using XDMessaging.Entities.Listeners;
 using ElbeVex.ViewModel.ViewModels;
-using PWResources.Registration;
 using System.Windows;
 using ElbeVex.View.Windows;
 using ElbeVex.Helper;
+using ElbeVex.Model;
 using ElbeVex.View.Controls;
 
 namespace ElbeVex.Helper

@@ -1,9 +1,7 @@
-using AbCommons;
 using CefSharp;
 using CefSharp.OffScreen;
 using Newtonsoft.Json;
 using ElbeVex.CountryHandling;
-using ElbeVex.Model.CommunicationHandling;
 using ElbeVex.Model.CommApi;
 using ElbeVex.View.Controls;
 using ElbeVex.View.Controls.CloasableTab;

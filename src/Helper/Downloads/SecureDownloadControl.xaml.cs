@@ -1,3 +1,4 @@
+using ElbeVex.Model;
 using System;
 using System.Diagnostics;
 using System.Windows;

@@ -1,7 +1,7 @@
 using ElbeVex.CountryHandling;
 using ElbeVex.Helper;
 using ElbeVex.Model.ProxyApi;
-using ElbeVex.ViewModel;
+using ViewModels = ElbeVex.ViewModel.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Windows;

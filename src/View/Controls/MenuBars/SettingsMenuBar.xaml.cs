@@ -1,11 +1,10 @@
-using AbCommons;
 using AbLanguage;
 using ElbeVex.Helper;
 using ElbeVex.Model.CommApi;
 using ElbeVex.Model.CommApi.ApiErrorCodes;
 using ElbeVex.Model.CommApi.ApiLoginResponseJsonTypes;
 using ElbeVex.Model.CommApi.ApiPromoResponseJsonTypes;
-using ElbeVex.ViewModel;
+using ViewModels = ElbeVex.ViewModel.ViewModels;
 using PWResources.SecureHandling;
 using System;
 using System.Windows;
