@@ -11,7 +11,7 @@ namespace ElbeVex.View.Windows
     /// <summary>
     /// Interaction logic for BrowserTabView.xaml
     /// </summary>
-    public partial class BrowserTabView : UserControl
+    public partial class BrowserTabView : UserControl, System.IDisposable
     {
         public ClosableTab.menuType type = ClosableTab.menuType.none;
         public string name = "";
@@ -28,6 +28,7 @@ namespace ElbeVex.View.Windows
             this.type = type;
             this.name = name;
             InitializeComponent(); // insert Controls
+            menuBar.startquotaRefreshThread();
 
             
 

@@ -4,12 +4,12 @@ using System.Windows.Media;
 
 namespace ElbeVex.Resources.GraphicElements
 {
-    public partial class Proxy_old : UserControl
+    public partial class Proxy : UserControl
     {
         public static readonly DependencyProperty ValueProperty =
         DependencyProperty.Register("FillWith", typeof(Brush), typeof(Proxy), null);
 
-        public Proxy_old()
+        public Proxy()
         {
             InitializeComponent();
             // Bindings in the markup resolve against this control's own properties.
