@@ -115,7 +115,7 @@ namespace ElbeVex.Helper.Downloads
                 try
                 {
                     // Opens the saved file with the program the shell associates with it.
-                    Process.Start(this.secureDownload.savePath);
+                    Process.Start(new ProcessStartInfo(this.secureDownload.savePath) { UseShellExecute = true });
                 }
                 catch (System.Exception)
                 {
