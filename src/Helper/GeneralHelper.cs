@@ -212,6 +212,7 @@ namespace ElbeVex.Helper
                 settings.BackgroundColor = (uint)System.Drawing.Color.White.ToArgb();
 
                 var requestContext = new RequestContext();
+                Global.SetCurrentProxyToBrowserControl(requestContext);
 
                 browser = new ChromiumWebBrowser("", settings, requestContext);
                 browser.RequestHandler = new SimpleRequestHandler();
