@@ -126,6 +126,7 @@ namespace ElbeVex.Model
                             Thread.Sleep(5000);
                         }
                     }
+                    else Thread.Sleep(5000);
                 }
             });
             trafficPollingThread.Name = "TrafficPolling Thread";

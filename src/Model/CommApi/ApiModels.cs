@@ -113,6 +113,15 @@ namespace ApiRegisterResponseJsonTypes
         public ApiRegisterResponseJsonTypes.Data Data { get; set; }
     }
 
+    public class ApiLoginResponse
+    {
+        [JsonProperty("meta")]
+        public ApiLoginResponseJsonTypes.Meta Meta { get; set; }
+
+        [JsonProperty("data")]
+        public ApiLoginResponseJsonTypes.Data Data { get; set; }
+    }
+
 namespace ApiPromoResponseJsonTypes
 {
     public class Meta

@@ -16,4 +16,12 @@ namespace ElbeVex.Model.CommApi
 		[DataMember]
 		public string email;
 	}
+
+	class ApiLoginRequest : GlobalApiClass
+	{
+		[DataMember]
+		public string username;
+		[DataMember]
+		public string password;
+	}
 }
