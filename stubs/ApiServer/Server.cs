@@ -27,12 +27,11 @@ namespace ApiServer
         private readonly Dictionary<string, Account> byName = new Dictionary<string, Account>();
         private readonly Dictionary<string, Account> byId = new Dictionary<string, Account>();
         private readonly Dictionary<string, long> promoCodes = new Dictionary<string, long>();
-        private readonly string proxiesFile;
+        private readonly string proxiesFile = Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "proxies.json");
 
-        public Server(int port, string proxiesFile = null)
+        public Server(int port)
         {
             listener.Prefixes.Add("http://localhost:" + port + "/");
-            this.proxiesFile = proxiesFile ?? Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "proxies.json");
         }
 
         public static void Main(string[] args)
@@ -126,18 +125,6 @@ namespace ApiServer
             return new JsonObject { ["meta"] = meta, ["data"] = data }.ToJsonString();
         }
 
-        private static JsonObject UserData(Account a)
-        {
-            return new JsonObject
-            {
-                ["userId"] = a.userId,
-                ["username"] = a.username,
-                ["customerEmail"] = a.email,
-                ["totalTrafficQuota"] = a.totalTraffic,
-                ["usedTrafficQuota"] = a.usedTraffic
-            };
-        }
-
         private string Register(string username, string password, string email)
         {
             if (string.IsNullOrWhiteSpace(username) || string.IsNullOrEmpty(password))
@@ -154,7 +141,14 @@ namespace ApiServer
         {
             if (username == null || !byName.TryGetValue(username, out var a) || a.password != password)
                 return Answer(ApiCode.WrongCredentials, null);
-            return Answer(ApiCode.Success, UserData(a));
+            return Answer(ApiCode.Success, new JsonObject
+            {
+                ["userId"] = a.userId,
+                ["username"] = a.username,
+                ["customerEmail"] = a.email,
+                ["totalTrafficQuota"] = a.totalTraffic,
+                ["usedTrafficQuota"] = a.usedTraffic
+            });
         }
 
         private string Traffic(string userId)
