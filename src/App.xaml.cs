@@ -21,6 +21,7 @@ namespace ElbeVex
             bool firstStart = !Settings.Exists();
             Settings = Settings.Load();
             InterCommunication.GetInstance().Init(InterCommunication.ChannelWPF);
+            InterCommunication.GetInstance().SendMessageSetProxy();
             Global.secureFavorites.Changed += (s, args) => InterCommunication.GetInstance().SendFavoritesForWhitelist();
 
             MainWindow = new View.Windows.MainWindow();

@@ -6,7 +6,7 @@ namespace PWResources.SecureHandling
         private static string userId;
 
         public static void SetUserPassword(string id) { userId = id; }
-        public static string GetUserPassword() { return userId; }
+        public static string GetUserPassword() { return userId ?? string.Empty; }
         public static bool HasUserPassword() { return !string.IsNullOrEmpty(userId); }
         public static void ClearPasswords() { userId = null; }
     }
