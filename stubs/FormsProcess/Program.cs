@@ -23,6 +23,7 @@ namespace FormsProcess
         private static readonly XDMessagingClient client = new XDMessagingClient();
         private static readonly IXDBroadcaster broadcaster = client.Broadcasters.GetBroadcasterForMode(XDTransportMode.WindowsMessaging);
         private static readonly Dictionary<string, CancellationTokenSource> downloads = new Dictionary<string, CancellationTokenSource>();
+        private static readonly HashSet<string> downloadedUrls = new HashSet<string>();
         private static readonly ManualResetEvent closed = new ManualResetEvent(false);
         private static string activeTab = "";
 
@@ -52,19 +53,15 @@ namespace FormsProcess
             switch (eho.eventType)
             {
                 case Type.CREATENEWTAB:
-                    Send(Type.ADDTAB, new Dictionary<string, object> { { "id", B64(Guid.NewGuid().ToString()) }, { "url", B64((string)values["url"]) }, { "select", values["select"] } });
+                    string newTab = Guid.NewGuid().ToString();
+                    Send(Type.ADDTAB, new Dictionary<string, object> { { "id", B64(newTab) }, { "url", B64((string)values["url"]) }, { "select", values["select"] } });
+                    Load(newTab, (string)values["url"]);
                     break;
                 case Type.SETTAB:
                     activeTab = (string)values["tabid"];
                     break;
                 case Type.LOADRESOURCE:
-                    string url = (string)values["url"];
-                    string id = B64(activeTab);
-                    Send(Type.LOADINGSTATE, new Dictionary<string, object> { { "loadingState", true }, { "id", id } });
-                    Send(Type.CHANGEURL, new Dictionary<string, object> { { "address", B64(url) }, { "id", id }, { "time", 0 } });
-                    string title = Uri.TryCreate(url, UriKind.Absolute, out Uri uri) ? uri.Host : url;
-                    Send(Type.CHANGETITLE, new Dictionary<string, object> { { "title", B64(title) }, { "id", id }, { "time", 0 } });
-                    Send(Type.LOADINGSTATE, new Dictionary<string, object> { { "loadingState", false }, { "id", id } });
+                    Load(activeTab, (string)values["url"]);
                     break;
                 case Type.READ_FORMS_WINDOW_HANDLE:
                     Send(Type.SENDWINDOWHANDLE, new Dictionary<string, object> { { "handle", Process.GetCurrentProcess().MainWindowHandle.ToInt64().ToString() } });
@@ -79,6 +76,20 @@ namespace FormsProcess
                     closed.Set();
                     break;
             }
+        }
+
+        /// <summary>Reports the tab's new address and title; a url downloaded before in this run is downloaded again.</summary>
+        private static void Load(string tab, string url)
+        {
+            string id = B64(tab);
+            Send(Type.LOADINGSTATE, new Dictionary<string, object> { { "loadingState", true }, { "id", id } });
+            Send(Type.CHANGEURL, new Dictionary<string, object> { { "address", B64(url) }, { "id", id }, { "time", 0 } });
+            string title = Uri.TryCreate(url, UriKind.Absolute, out Uri uri) ? uri.Host : url;
+            Send(Type.CHANGETITLE, new Dictionary<string, object> { { "title", B64(title) }, { "id", id }, { "time", 0 } });
+            Send(Type.LOADINGSTATE, new Dictionary<string, object> { { "loadingState", false }, { "id", id } });
+            lock (downloads)
+                if (downloadedUrls.Contains(url))
+                    new Thread(() => Download(url)) { IsBackground = true }.Start();
         }
 
         private static void ReadCommands()
@@ -117,7 +128,10 @@ namespace FormsProcess
             }
         }
 
-        /// <summary>Fetches the file into the user's Downloads folder and reports its progress.</summary>
+        /// <summary>
+        /// Fetches the file into the user's Downloads folder; reports it as new once the response
+        /// headers arrived, then its progress.
+        /// </summary>
         private static void Download(string url)
         {
             var sd = new SecureDownload { id = Guid.NewGuid().ToString(), url = url };
@@ -129,8 +143,10 @@ namespace FormsProcess
             sd.savePath = Path.Combine(folder, sd.name);
             var cts = new CancellationTokenSource();
             lock (downloads)
+            {
                 downloads[sd.id] = cts;
-            Send(Type.NEW_DOWNLOAD, new Dictionary<string, object> { { "secureDownload", sd } });
+                downloadedUrls.Add(url);
+            }
             try
             {
                 using (var http = new HttpClient())
@@ -139,6 +155,7 @@ namespace FormsProcess
                 using (var output = File.Create(sd.savePath))
                 {
                     sd.totalBytes = response.Content.Headers.ContentLength ?? 0;
+                    Send(Type.NEW_DOWNLOAD, new Dictionary<string, object> { { "secureDownload", sd } });
                     var buffer = new byte[81920];
                     var watch = Stopwatch.StartNew();
                     var lastReport = watch.Elapsed;

@@ -92,16 +92,21 @@ namespace ElbeVex.ViewModel.ViewModels
                 CloseItem(tab);
         }
 
-        /// <summary>The menu bar of the tab (null: the selected one), null where it has none.</summary>
+        /// <summary>
+        /// The menu bar of the tab, null where it has none; with a null tab, the selected tab's, or
+        /// else another open tab's (null only when no tab has one).
+        /// </summary>
         public MenuBarControl getMenuBar(ClosableTab tab)
         {
-            return ((tab ?? SelectedItem)?.Content as FrameworkElement)?.FindName("menuBar") as MenuBarControl;
+            if (tab == null)
+                return Items.Prepend(SelectedItem).Where(t => t != null).Select(getMenuBar).FirstOrDefault(m => m != null);
+            return (tab.Content as FrameworkElement)?.FindName("menuBar") as MenuBarControl;
         }
 
         /// <summary>Colours the bookmark of the menu bar (null: the selected tab's) when the url is a favourite.</summary>
         public void setFavoriteIfUrlIsKnown(string url, MenuBarControl menuBar)
         {
-            menuBar = menuBar ?? getMenuBar(null);
+            menuBar = menuBar ?? (SelectedItem == null ? null : getMenuBar(SelectedItem));
             if (menuBar != null)
                 menuBar.setFavoriteAsKnown(Global.secureFavorites.GetFavorites().Exists(f => f.url == url));
         }
