@@ -97,7 +97,7 @@ namespace ElbeVex.Helper
                 {
                     if ((int)w != lw || (int)h != lh)
                     {
-                        SetWindowPos(BaseGlobal.formsWindowHandle, 0, (int)x, (int)y, (int)(w * dpiy), (int)(h * dpix), SWP_SHOWWINDOW);
+                        SetWindowPos(BaseGlobal.formsWindowHandle, 0, (int)x, (int)y, (int)(w * dpix), (int)(h * dpiy), SWP_SHOWWINDOW);
                     }
                     else
                     {
@@ -176,14 +176,15 @@ namespace ElbeVex.Helper
             scrnsObj newScrn = new scrnsObj(favorite, img, name);
 
             bool found = false;
-            foreach (scrnsObj scr in screenshotlist)
-            {
-                if (scr.favorite == newScrn.favorite)
+            lock (screenshotlock)
+                foreach (scrnsObj scr in screenshotlist)
                 {
-                    found = true;
-                    break;
+                    if (scr.favorite == newScrn.favorite)
+                    {
+                        found = true;
+                        break;
+                    }
                 }
-            }
             if (!found)
                 lock (screenshotlock)
                 {
@@ -286,6 +287,7 @@ namespace ElbeVex.Helper
                                     try
                                     {
                                         browser.Dispose();
+                                        requestContext.Dispose();
                                     }
                                     catch (Exception ex)
                                     {
@@ -341,6 +343,7 @@ namespace ElbeVex.Helper
                             Cef.UIThreadTaskFactory.StartNew(() =>
                             {
                                 browser.Dispose();
+                                requestContext.Dispose();
                             });
                         }
                         catch (Exception ex)

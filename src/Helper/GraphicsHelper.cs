@@ -43,10 +43,10 @@ namespace ElbeVex.Helper
             return (System.Windows.Media.Brush)bc.ConvertFromString(hex);
         }
 
-        private static Bitmap ResizeMe(System.Drawing.Image srcImg, double dblWidth)
+        private static Bitmap ResizeMe(System.Drawing.Image srcImg, double dblWidth, double dblHeight)
         {
-            //Calculate the new height
-            double dblRatio = dblWidth / srcImg.Width * srcImg.Height;
+            //The new height
+            double dblRatio = dblHeight;
 
             //Create a new bitmap with the required sizes
             Bitmap bmp = new Bitmap((int)dblWidth, (int)dblRatio);
@@ -66,7 +66,7 @@ namespace ElbeVex.Helper
 
         public static Bitmap ShrinkBitmap(Bitmap bmp, double w, double h)
         {
-            bmp = ResizeMe(bmp, w);
+            bmp = ResizeMe(bmp, w, h);
 
             return bmp;
         }

@@ -828,9 +828,7 @@ namespace ElbeVex.Helper
                                 Thread thr = new Thread(() =>
                                 {
                                     System.Threading.Thread.Sleep(sleepTime);
-                                    // SelectedItem must be non-null here, because its dispatcher
-                                    // is used without a check.
-                                    if (MainViewModel.thisInstance.SelectedItem.Dispatcher.CheckAccess())
+                                    if (System.Windows.Application.Current.Dispatcher.CheckAccess())
                                     {
                                         foreach (ClosableTab ct in MainViewModel.thisInstance.Items)
                                         {
@@ -853,7 +851,7 @@ namespace ElbeVex.Helper
                                     }
                                     else
                                     {
-                                        MainViewModel.thisInstance.SelectedItem.Dispatcher.Invoke((Action)(() =>
+                                        System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
                                         {
                                             foreach (ClosableTab ct in MainViewModel.thisInstance.Items)
                                             {
@@ -903,7 +901,7 @@ namespace ElbeVex.Helper
                                         }
                                         catch (Exception ee)
                                         {
-
+                                            AbLog.Log.Instance.Error(ee);
                                         }
                                     }));
                                 });
@@ -927,7 +925,7 @@ namespace ElbeVex.Helper
                                 bool loadingState = (bool)((Dictionary<string, object>)obj.keyValues)["loadingState"];
                                 string id = DecodeStringObject(((Dictionary<string, object>)obj.keyValues)["id"]);
 
-                                MainViewModel.thisInstance.SelectedItem.Dispatcher.Invoke((Action)(() =>
+                                System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
                                 {
                                     foreach (ClosableTab ct in MainViewModel.thisInstance.Items)
                                     {

@@ -21,7 +21,7 @@ namespace CefSharp
         public uint BackgroundColor { get; set; }
     }
 
-    public class RequestContext
+    public class RequestContext : IDisposable
     {
         private readonly Dictionary<string, object> preferences = new Dictionary<string, object>();
 
@@ -32,6 +32,8 @@ namespace CefSharp
                 preferences[name] = value;
             return true;
         }
+
+        public void Dispose() { }
     }
 
     public static class Cef
