@@ -45,19 +45,16 @@ namespace ElbeVex.Helper
 
         private static Bitmap ResizeMe(System.Drawing.Image srcImg, double dblWidth, double dblHeight)
         {
-            //The new height
-            double dblRatio = dblHeight;
-
             //Create a new bitmap with the required sizes
-            Bitmap bmp = new Bitmap((int)dblWidth, (int)dblRatio);
+            Bitmap bmp = new Bitmap((int)dblWidth, (int)dblHeight);
 
             using (Graphics g = Graphics.FromImage(bmp))
             {
                 g.InterpolationMode =
                     System.Drawing.Drawing2D.InterpolationMode.HighQualityBilinear;
 
-                //Draw the image (srcImage) as a new rectangle (0,0 - dblWidth x dblRatio)
-                g.DrawImage(srcImg, new Rectangle(0, 0, (int)dblWidth, (int)dblRatio));
+                //Draw the image (srcImage) as a new rectangle (0,0 - dblWidth x dblHeight)
+                g.DrawImage(srcImg, new Rectangle(0, 0, (int)dblWidth, (int)dblHeight));
             }
 
             //Return and accept the result
