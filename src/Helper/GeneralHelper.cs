@@ -16,7 +16,6 @@ using System.Threading.Tasks;
 using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Interop;
-using static ElbeVex.Helper.GeneralHelper;
 using Rectangle = System.Windows.Shapes.Rectangle;
 
 namespace ElbeVex.Helper

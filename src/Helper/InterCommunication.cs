@@ -556,10 +556,10 @@ namespace ElbeVex.Helper
 
                                     // AddItem must run on the UI thread. The url is used both as
                                     // address and as initial tab text.
-                                    System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+                                    System.Windows.Application.Current.Dispatcher.Invoke(() =>
                                     {
                                         MainViewModel.thisInstance.AddItem(url, ClosableTab.menuType.none, url, select, false, id);
-                                    }));
+                                    });
 
                                     // Raised after the tab exists, still under webLock, on the
                                     // listener thread, with the url as the argument.
@@ -582,7 +582,7 @@ namespace ElbeVex.Helper
                                     float w = float.Parse(dict["w"].ToString());
                                     float h = float.Parse(dict["h"].ToString());
 
-                                    MainWindow.thisInstance.Dispatcher.Invoke((Action)(() =>
+                                    MainWindow.thisInstance.Dispatcher.Invoke(() =>
                                     {
                                         float WPFDpiX = 0;
                                         float WPFDpiY = 0;
@@ -605,7 +605,7 @@ namespace ElbeVex.Helper
                                         // The window gets the raw w, not the DPI-converted value,
                                         // and keeps its current height.
                                         MainWindow.thisInstance.setHeightAndWidth(w, MainWindow.thisInstance.ActualHeight);
-                                    }));
+                                    });
                                 }
 
                             }
@@ -629,7 +629,7 @@ namespace ElbeVex.Helper
                                         DownloadAdded(null, sd);
                                         Global.secureDownloads.AddDownload(sd);
 
-                                        System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+                                        System.Windows.Application.Current.Dispatcher.Invoke(() =>
                                         {
                                             var mbc = MainViewModel.thisInstance.getMenuBar(null);
 
@@ -664,7 +664,7 @@ namespace ElbeVex.Helper
                                                 NewDownloadWindow ndw = new NewDownloadWindow(sd.name, x, y );
                                                 ndw.Show(); 
                                             }
-                                        }));
+                                        });
                                     }
                                 }
                             }
@@ -713,7 +713,7 @@ namespace ElbeVex.Helper
 
                                     // SelectedItem must be non-null. Its dispatcher is only used
                                     // to reach the UI thread.
-                                    MainViewModel.thisInstance.SelectedItem.Dispatcher.Invoke((Action)(() =>
+                                    MainViewModel.thisInstance.SelectedItem.Dispatcher.Invoke(() =>
                                     {
                                         // In fullscreen the WPF window is hidden and removed from
                                         // the taskbar. Leaving fullscreen restores both.
@@ -727,7 +727,7 @@ namespace ElbeVex.Helper
                                             MainWindow.thisInstance.Visibility = Visibility.Visible;
                                             MainWindow.thisInstance.ShowInTaskbar = true;
                                         }
-                                    }));
+                                    });
                                 }
                             }
 
@@ -743,7 +743,7 @@ namespace ElbeVex.Helper
                                 // at once. That thread then blocks on the UI Invoke.
                                 Thread thr = new Thread(() =>
                                 {
-                                    System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+                                    System.Windows.Application.Current.Dispatcher.Invoke(() =>
                                     {
                                         // The main window stays disabled until OK is clicked.
                                         // okClicked is the only place that re-enables it.
@@ -754,13 +754,13 @@ namespace ElbeVex.Helper
                                             );
                                         mb.okClicked += (sender, ex) =>
                                         {
-                                            System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+                                            System.Windows.Application.Current.Dispatcher.Invoke(() =>
                                             {
                                                 MainWindow.thisInstance.IsEnabled = true;
-                                            }));
+                                            });
 
                                         };
-                                    }));
+                                    });
                                 });
 
                                 thr.Start();
@@ -799,7 +799,7 @@ namespace ElbeVex.Helper
                                         }
                                         else
                                         {
-                                            MainViewModel.thisInstance.SelectedItem.Dispatcher.Invoke((Action)(() =>
+                                            MainViewModel.thisInstance.SelectedItem.Dispatcher.Invoke(() =>
                                             {
                                                 foreach (ClosableTab ct in MainViewModel.thisInstance.Items)
                                                 {
@@ -809,7 +809,7 @@ namespace ElbeVex.Helper
                                                         break;
                                                     }
                                                 }
-                                            }));
+                                            });
                                         }
                                     }
                                 });
@@ -851,7 +851,7 @@ namespace ElbeVex.Helper
                                     }
                                     else
                                     {
-                                        System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+                                        System.Windows.Application.Current.Dispatcher.Invoke(() =>
                                         {
                                             foreach (ClosableTab ct in MainViewModel.thisInstance.Items)
                                             {
@@ -866,7 +866,7 @@ namespace ElbeVex.Helper
                                                     break;
                                                 }
                                             }
-                                        }));
+                                        });
                                     }
                                 });
 
@@ -880,14 +880,14 @@ namespace ElbeVex.Helper
                                 // hides the advertisement box in the first tab of type none.
                                 Thread thr = new Thread(() =>
                                 {
-                                    System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+                                    System.Windows.Application.Current.Dispatcher.Invoke(() =>
                                     {
                                         try
                                         {
                                             MainViewModel.thisInstance.CloseItem(MainViewModel.thisInstance.SelectedItem);
                                             // Already on the UI thread here, so this nested Invoke
                                             // runs inline.
-                                            System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+                                            System.Windows.Application.Current.Dispatcher.Invoke(() =>
                                             {
                                                 for (int i = 0; i < MainViewModel.thisInstance.Items.Count; i++)
                                                 {
@@ -897,13 +897,13 @@ namespace ElbeVex.Helper
                                                         break;
                                                     }
                                                 }
-                                            }));
+                                            });
                                         }
                                         catch (Exception ee)
                                         {
                                             AbLog.Log.Instance.Error(ee);
                                         }
-                                    }));
+                                    });
                                 });
 
                                 thr.Start();
@@ -925,7 +925,7 @@ namespace ElbeVex.Helper
                                 bool loadingState = (bool)((Dictionary<string, object>)obj.keyValues)["loadingState"];
                                 string id = DecodeStringObject(((Dictionary<string, object>)obj.keyValues)["id"]);
 
-                                System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+                                System.Windows.Application.Current.Dispatcher.Invoke(() =>
                                 {
                                     foreach (ClosableTab ct in MainViewModel.thisInstance.Items)
                                     {
@@ -935,7 +935,7 @@ namespace ElbeVex.Helper
                                             break;
                                         }
                                     }
-                                }));
+                                });
                             }
 
                             //should bring the WPF-window to top
@@ -945,13 +945,13 @@ namespace ElbeVex.Helper
                                 // dropped.
                                 if (MainWindow.thisInstance != null && MainWindow.thisInstance.initiated)
                                 {
-                                    System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+                                    System.Windows.Application.Current.Dispatcher.Invoke(() =>
                                     {
                                         // Switching Topmost on and then off raises the window
                                         // above others without leaving it pinned on top.
                                         MainWindow.thisInstance.Topmost = true;
                                         MainWindow.thisInstance.Topmost = false;
-                                    }));
+                                    });
                                 }
                             }
 
@@ -960,14 +960,14 @@ namespace ElbeVex.Helper
                             {
                                 if (MainWindow.thisInstance != null && MainWindow.thisInstance.initiated)
                                 {
-                                    System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
+                                    System.Windows.Application.Current.Dispatcher.Invoke(() =>
                                     {
                                         // Topmost is cleared both before and after sending the
                                         // window back, so it ends up not topmost.
                                         MainWindow.thisInstance.Topmost = false;
                                         GeneralHelper.SendWpfWindowBack(MainWindow.thisInstance);
                                         MainWindow.thisInstance.Topmost = false;
-                                    }));
+                                    });
                                 }
                             }
                         }

@@ -99,7 +99,7 @@ namespace ElbeVex.Model
 
                                 if (apiTrafficResponse != null)
                                 {
-                                    Quota.SetValues((long)apiTrafficResponse.Data.UsedTrafficOuota, (long)apiTrafficResponse.Data.TotalTrafficOuota);
+                                    Quota.SetValues(apiTrafficResponse.Data.UsedTrafficOuota, apiTrafficResponse.Data.TotalTrafficOuota);
                                     if (trafficChanged != null)
                                         trafficChanged.Invoke(null, null);
                                 }

@@ -67,7 +67,7 @@ namespace ElbeVex.View.Controls
                 {
                     try
                     {
-                        Application.Current.Dispatcher.InvokeAsync((Action)(() =>
+                        Application.Current.Dispatcher.InvokeAsync(() =>
                             {
                                 try
                                 {
@@ -86,7 +86,7 @@ namespace ElbeVex.View.Controls
                                     }
                                 }
                                 catch (Exception e1) { };
-                            }));
+                            });
                     }
                     catch (Exception e2) { };
                     proxyRefresh = 0;
@@ -95,10 +95,10 @@ namespace ElbeVex.View.Controls
                 {
                     try
                     {
-                        Application.Current.Dispatcher.InvokeAsync((Action)(() =>
+                        Application.Current.Dispatcher.InvokeAsync(() =>
                                 {
                                     setProxyIconColor();
-                                }));
+                                });
 
 
                     }
