@@ -35,7 +35,7 @@ namespace ElbeVex.Helper
         /// broadcaster. The listener stays null until Init runs, so Dispose before Init only hits
         /// its empty catch blocks.
         /// </summary>
-        private static InterCommunication _I = new InterCommunication(); //InterCommunication-singleton-object
+        private static InterCommunication instance = new InterCommunication(); //InterCommunication-singleton-object
         private IXDBroadcaster broadcaster; //XDMessaging-Broadcaster
         private XDMessagingClient client; //XDMessaging-Client
         private IXDListener listener; //XDMessaging-Listener
@@ -139,7 +139,7 @@ namespace ElbeVex.Helper
         /// <returns>InterCommunication-singleton-instance</returns>
         public static InterCommunication GetInstance()
         {
-            return _I;
+            return instance;
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace ElbeVex.Resources.GraphicElements
 {
     public partial class Proxy : UserControl
     {
-        public static readonly DependencyProperty ValueProperty =
+        public static readonly DependencyProperty FillWithProperty =
         DependencyProperty.Register("FillWith", typeof(Brush), typeof(Proxy), null);
 
         public Proxy()
@@ -16,13 +16,13 @@ namespace ElbeVex.Resources.GraphicElements
             DataContext = this;
             // With no property metadata registered, each instance starts black only because of
             // this call.
-            SetValue(ValueProperty, Brushes.Black);
+            SetValue(FillWithProperty, Brushes.Black);
         }
 
         public Brush FillWith
         {
-            get { return (Brush)GetValue(ValueProperty); }
-            set { SetValue(ValueProperty, value); }
+            get { return (Brush)GetValue(FillWithProperty); }
+            set { SetValue(FillWithProperty, value); }
         }
     }
 }
