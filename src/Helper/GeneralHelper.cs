@@ -176,6 +176,7 @@ namespace ElbeVex.Helper
 
             bool found = false;
             lock (screenshotlock)
+            {
                 foreach (scrnsObj scr in screenshotlist)
                 {
                     if (scr.favorite == newScrn.favorite)
@@ -184,11 +185,9 @@ namespace ElbeVex.Helper
                         break;
                     }
                 }
-            if (!found)
-                lock (screenshotlock)
-                {
+                if (!found)
                     screenshotlist.Add(newScrn);
-                }
+            }
 
             if (ScreenshotThread != null && !ScreenshotThread.IsAlive && !BaseGlobal.AppWantsToQuit)
             {
